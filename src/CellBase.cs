@@ -117,8 +117,7 @@ namespace Ixrito.CellEngine {
 				if (_wakeUp == true) {
 					_wakeUp = false;
 					_awake = true;
-					// Clears requests queued while asleep so stale pushes don't fire after waking;
-					// _pushDown and _stopPushingDown are not cleared here.
+					// Clears requests queued while asleep so stale pushes don't fire after waking.
 					ResetEvents();
 					DoWakeUp();
 					_state = STATE.IDLE;
@@ -244,6 +243,8 @@ namespace Ixrito.CellEngine {
 		private void ResetEvents() {
 			_pushUp = false;
 			_stopPushingUp = false;
+			_pushDown = false;
+			_stopPushingDown = false;
 			_sleep = false;
 			_wakeUp = false;
 
