@@ -51,7 +51,7 @@ public static class Engine {
 		shape.SetShape(false, 1);
 		Console.WriteLine("mode " + mode + ", skin " + shape.ShapeObject.GetComponentInChildren<Renderer>().sharedMaterial.name);
 
-		Collider other = new GameObject("Wall").AddComponent<Collider>();
+		Collider wall = new GameObject("Wall").AddComponent<Collider>();
 		Action[] calls = {null, null, cell.PushUp, null, cell.StopPushingUp, null, cell.PushDown, null, cell.StopPushingDown, null, cell.Sleep, null, cell.WakeUp, null};
 		for (int frame = 0; frame < calls.Length; frame++) {
 			if (calls[frame] != null) {
@@ -62,8 +62,8 @@ public static class Engine {
 				calls[frame] == null ? "" : calls[frame].Method.Name, body.position.x, body.position.y, body.velocity.x, body.velocity.y,
 				body.isKinematic ? "asleep" : "awake"));
 			if (frame == 3) {
-				shape.ShapeObject.SendMessage("OnTriggerEnter", other);
-				shape.ShapeObject.SendMessage("OnTriggerStay", other);
+				shape.ShapeObject.SendMessage("OnTriggerEnter", wall);
+				shape.ShapeObject.SendMessage("OnTriggerStay", wall);
 			}
 			Console.WriteLine();
 		}
