@@ -106,7 +106,8 @@ namespace Ixrito.CellEngine {
 				break;
 			case STATE.IDLE:
 				if (_sleep == true) {
-					_sleep = false;
+					// Clears requests queued while awake so a stale WakeUp doesn't undo the sleep.
+					ResetEvents();
 					DoSleep();
 					_state = STATE.INERT;
 				} else {

@@ -39,8 +39,11 @@ public class CellTests {
 		float fall = Step(cell);
 		Assert.False(Body(cell).isKinematic);
 		Assert.Equal(fall, Step(cell), 4);
-		cell.Sleep();
-		Engine.Frame(cell.gameObject);
+		// A WakeUp made while awake does not undo a later Sleep.
+		Step(cell, cell.WakeUp);
+		Step(cell, cell.Sleep);
+		Assert.True(Body(cell).isKinematic);
+		Assert.Equal(0f, Step(cell));
 		Assert.True(Body(cell).isKinematic);
 	}
 
