@@ -30,27 +30,27 @@ namespace Ixrito.CellEngine {
 				_shapeObject = null;
 			}
 
-			GameObject shapePrefab;
+			GameObject shapeObject;
 
 			Vector3 initialScale = transform.localScale;
 			// Parents the new shape under unit scale and then restores the old scale, so the shape
 			// keeps the cell's current scale.
 			transform.localScale = Vector3.one;
 
-			shapePrefab = Instantiate(Resources.Load(PrefabString), transform.position, Quaternion.identity) as GameObject; 
-			shapePrefab.transform.parent = transform;
+			shapeObject = Instantiate(Resources.Load(PrefabString), transform.position, Quaternion.identity) as GameObject; 
+			shapeObject.transform.parent = transform;
 
 			transform.localScale = initialScale;
 			
-			_shapeObject = shapePrefab;
+			_shapeObject = shapeObject;
 
-			_shapeCollider = shapePrefab.GetComponentInChildren<CellCollider>();
+			_shapeCollider = shapeObject.GetComponentInChildren<CellCollider>();
 			
 			// Throws if the loaded prefab has no CellCollider in its children.
 			_shapeCollider.OnCellEnter += OnCellEnter;
 			_shapeCollider.OnCellStay += OnCellStay;
 
-			CellSkin skinObject = shapePrefab.GetComponentInChildren<CellSkin>();
+			CellSkin skinObject = shapeObject.GetComponentInChildren<CellSkin>();
 			if (skinObject != null) {
 				skinObject.SetSkin(skin);
 			}
